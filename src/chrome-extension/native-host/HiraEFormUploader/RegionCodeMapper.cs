@@ -15,7 +15,7 @@ internal sealed class RegionCodeMapper
         _data = LoadMappingFile();
     }
 
-    public (string Code, string Name) Map(string sidoValue, string sgguValue)
+    public (string SidoCode, string SgguCode) Map(string sidoValue, string sgguValue)
     {
         var sido = Normalize(sidoValue);
         var sggu = Normalize(sgguValue);
