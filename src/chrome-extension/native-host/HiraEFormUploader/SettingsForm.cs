@@ -145,7 +145,7 @@ internal sealed class SettingsForm : Form
         _institutionName.Text = _config.InstitutionName;
         _formId.Text = _config.FormId;
         _apiKey.Text = _config.ExternalApi.GetApiKey();
-        _timeout.Value = Math.Clamp(_config.ExternalApi.TimeoutSeconds, 3, 300);
+        _timeout.Value = Math.Clamp(_config.ExternalApi.TimeoutSeconds, _timeout.Minimum, _timeout.Maximum);
         _scheduleEnabled.Checked = _config.Schedule.Enabled;
         _mon.Checked = _config.Schedule.Monday;
         _tue.Checked = _config.Schedule.Tuesday;
